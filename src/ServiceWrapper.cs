@@ -1,0 +1,21 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens the WCF channel to the application server: net.tcp, which carries the session the
+    /// contract requires, at net.tcp://{valueA}:{valueB}/{contract name}, valueA being the
+    /// server's host and valueB its port.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+        }
+    }
+}
