@@ -38,8 +38,8 @@ namespace KNmIsigoBD
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and replays the last
         /// ProgramLogin input. It must run before any retry, because the new channel has no login
-        /// on it. A return of 1 from the login becomes a COMException carrying the server's error
-        /// text.
+        /// on it. A return of 1 from the login, or a communication failure or timeout in it (0
+        /// with an int in g_data_out), becomes a COMException carrying its error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -47,7 +47,7 @@ namespace KNmIsigoBD
             Set_Appserver(g_valueA, g_valueB);
             // g_data_in holds whatever the last ProgramLogin received. If no login has happened
             // yet, the null value fails the cast inside ProgramLogin.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
@@ -56,8 +56,8 @@ namespace KNmIsigoBD
         #region IAppServer Members
 
         /// <summary>
-        /// Retries once after a communication failure or a timeout. A second failure during the
-        /// retry propagates as a raw .NET exception, not as a COMException.
+        /// Retries once after a communication failure; a timeout gives the idle-time message. A
+        /// second failure during the retry propagates as a raw .NET exception, not as a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -95,18 +95,10 @@ namespace KNmIsigoBD
                     return resultTmp;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object resultTmp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resultTmp == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return resultTmp;
-                }
+                // The server may already have applied the delta, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -326,8 +318,8 @@ namespace KNmIsigoBD
         string g_valueB = null;
 
         /// <summary>
-        /// Creates a new channel each time it is called. The old channel in com is replaced without
-        /// being closed. The arguments are kept for reconnects.
+        /// Creates a new channel each time it is called. The old channel in com is aborted once the
+        /// new one replaces it. The arguments are kept for reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -336,7 +328,12 @@ namespace KNmIsigoBD
 
             #region subProcedimiento
 
+            IKNmIsigoWCF old = com;
             com = new ServiceWrapper<IKNmIsigoWCF>(valueA, valueB).Channel;
+            if (old != null)
+            {
+                ((IClientChannel)old).Abort();
+            }
 
             #endregion
         }
@@ -370,8 +367,8 @@ namespace KNmIsigoBD
             }
             catch (CommunicationException e)
             {
-                // These paths return 0, which InicializaServer does not treat as failure. The
-                // caller must check p_txtError.
+                // These paths return 0; the caller must check p_txtError. InicializaServer knows
+                // them by the int in p_data_out.
                 p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
@@ -560,9 +557,8 @@ namespace KNmIsigoBD
         }
 
         /// <summary>
-        /// Retries once after a dropped connection or a timeout, repeating the object[] cast on the
-        /// same input. The statement may run twice if the first attempt reached the server before
-        /// the failure.
+        /// Retries once after a dropped connection, repeating the object[] cast on the same input.
+        /// A timeout is not retried: it gives the idle-time message.
         /// </summary>
         public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out String pStError)
         {
@@ -590,15 +586,10 @@ namespace KNmIsigoBD
                 pDataOUT = o;
                 return toReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIN;
-                Object[] o;
-                int toReturn = com.EjecutarSQL(oDataTmp, out o, out pStError);
-                pDataOUT = o;
-                return toReturn;
+                // The server may already have run the statement, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {

@@ -15,7 +15,10 @@ namespace KactusDiscovery
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
-            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
+            Channel = factory.CreateChannel();
+            // The factory serves this one channel, so it goes when the channel is closed or aborted.
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 }

@@ -17,7 +17,7 @@ namespace KNmIsigoBD.Tests
     {
         const string Host = "127.0.0.1";
         readonly string port;
-        readonly StringWriter serverLog = new StringWriter();
+        readonly ServerConsole serverLog = new ServerConsole();
         ServiceHost server;
         readonly KNmIsigo knmIsigo = new KNmIsigo();
 
@@ -49,6 +49,38 @@ namespace KNmIsigoBD.Tests
         {
             server.Close();
             server = AppServer.KNmIsigoWCF.Open(Host, port);
+        }
+
+        /// <summary>
+        /// Drops the sessions once the server prints that it received operation, before it answers.
+        /// </summary>
+        void DropSessionsOnReceiving(string operation)
+        {
+            serverLog.Received = line =>
+            {
+                if (!line.StartsWith(operation + " ")) return;
+                serverLog.Received = null;
+                OperationContext.Current.Channel.Abort();
+            };
+        }
+
+        int TimesReceived(string line)
+        {
+            return serverLog.ToString().Split(new[] { line }, StringSplitOptions.None).Length - 1;
+        }
+
+        /// <summary>
+        /// The server's console; Received, when set, sees each line the server prints.
+        /// </summary>
+        class ServerConsole : StringWriter
+        {
+            public Action<string> Received;
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (Received != null) Received(value);
+            }
         }
 
         [Fact]
@@ -155,6 +187,26 @@ namespace KNmIsigoBD.Tests
         }
 
         [Fact]
+        public void Writes_ThatTimeOutAfterReachingTheServer_AreNotSentAgain()
+        {
+            KNmIsigo client = LoggedIn();
+            object pDataOUT;
+            string pStError;
+            DropSessionsOnReceiving("EjecutarSQL");
+            COMException sql = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "insert into clientes values (1)" }, out pDataOUT, out pStError));
+            Assert.Contains("El tiempo de inactividad ha sido superado", sql.Message);
+            Assert.Equal(1, TimesReceived("EjecutarSQL usuario=\"demo\" empresa=null: [\"insert into clientes values (1)\"]"));
+
+            LoggedIn();
+            int errorCount;
+            object ownerData = null;
+            DropSessionsOnReceiving("AS_ApplyUpdates");
+            COMException apply = Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Escrituras", "delta", -1, out errorCount, ref ownerData));
+            Assert.Contains("El tiempo de inactividad ha sido superado", apply.Message);
+            Assert.Equal(1, TimesReceived("AS_ApplyUpdates usuario=\"demo\" empresa=null: [\"Escrituras\", \"delta\", -1, null]"));
+        }
+
+        [Fact]
         public void Procedures_ReturnTheServersAnswer()
         {
             KNmIsigo client = LoggedIn();
@@ -198,12 +250,9 @@ namespace KNmIsigoBD.Tests
             object ownerData = null;
             int count;
 
-            DropSessions();
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out pDataOut, out pStError));
+            client.AS_ApplyUpdates("Reconexion", "delta", -1, out count, ref ownerData);
             DropSessions();
             Assert.Equal(1, client.Progreso(new object[] { 75 }, out pDataOut, ref pStError));
-            DropSessions();
-            Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("Reconexion", "delta", -1, out count, ref ownerData));
             DropSessions();
             object parameters = DBNull.Value;
             Assert.Equal("delta", client.AS_GetRecords("Reconexion", -1, out count, 0, "", ref parameters, ref ownerData));
