@@ -15,7 +15,7 @@ namespace KNmIsigoBD
         /// <summary>
         /// Must be called first. It creates the WCF channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Returns 1 on login failure with the reason in p_txtError. A return of 0 can still carry
         /// an error message after a connection failure.

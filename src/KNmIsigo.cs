@@ -44,7 +44,7 @@ namespace KNmIsigoBD
         private void InicializaServer()
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // g_data_in holds whatever the last ProgramLogin received. If no login has happened
             // yet, the null value fails the cast inside ProgramLogin.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
@@ -314,22 +314,22 @@ namespace KNmIsigoBD
         string g_Txterror = null;
 
         //Argumentos para inicializar el Channel en caso de que se requiera
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_host = null;
+        string g_port = null;
 
         /// <summary>
         /// Creates a new channel each time it is called. The old channel in com is aborted once the
         /// new one replaces it. The arguments are kept for reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             #region subProcedimiento
 
             IKNmIsigoWCF old = com;
-            com = new ServiceWrapper<IKNmIsigoWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmIsigoWCF>(host, port).Channel;
             if (old != null)
             {
                 ((IClientChannel)old).Abort();
