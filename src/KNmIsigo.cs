@@ -479,10 +479,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pArrPrograma;
                 Object[] o;
-                com.BuscarPathProgramaArreglo(oDataTmp, pStParams, pStTipUsua, pStCodUsua, out o);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out o);
                 pDataOUT = o;
             }
             catch (FaultException e)
@@ -507,10 +505,7 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIN;
-                int toReturn = com.GenerarRMT(oDataTmp);
-                return toReturn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -534,9 +529,7 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIN;
-                com.AsignaEmpresa(oDataTmp);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -564,10 +557,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIN;
                 Object[] o;
-                int toReturn = com.EjecutarSQL(oDataTmp, out o, out pStError);
+                int toReturn = com.EjecutarSQL((object[])pDataIN, out o, out pStError);
                 pDataOUT = o;
                 return toReturn;
             }
@@ -579,10 +570,8 @@ namespace KNmIsigoBD
             {
 
                 InicializaServer();
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIN;
                 Object[] o;
-                int toReturn = com.EjecutarSQL(oDataTmp, out o, out pStError);
+                int toReturn = com.EjecutarSQL((object[])pDataIN, out o, out pStError);
                 pDataOUT = o;
                 return toReturn;
             }
@@ -601,10 +590,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.ProcClientes(oDataTmp, out o, out pStError);
+                int toReturn = com.ProcClientes((object[])pDataIn, out o, out pStError);
                 pDataOut = o;
                 return toReturn;
             }
@@ -630,10 +617,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.ProcProveedores(oDataTmp, out o, out pStError);
+                int toReturn = com.ProcProveedores((object[])pDataIn, out o, out pStError);
                 pDataOut = o;
                 return toReturn;
             }
@@ -659,10 +644,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.ProcTerceros(oDataTmp, out o, out pStError);
+                int toReturn = com.ProcTerceros((object[])pDataIn, out o, out pStError);
                 pDataOut = o;
                 return toReturn;
             }
@@ -688,10 +671,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.ProcMovContable(oDataTmp, out o, out pStError);
+                int toReturn = com.ProcMovContable((object[])pDataIn, out o, out pStError);
                 pDataOut = o;
                 return toReturn;
             }
@@ -721,10 +702,8 @@ namespace KNmIsigoBD
         {
             try
             {
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.Progreso(oDataTmp, out o, ref pStError);
+                int toReturn = com.Progreso((object[])pDataIn, out o, ref pStError);
                 pDataOut = o;
                 return toReturn;
             }
@@ -735,20 +714,16 @@ namespace KNmIsigoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.Progreso(oDataTmp, out o, ref pStError);
+                int toReturn = com.Progreso((object[])pDataIn, out o, ref pStError);
                 pDataOut = o;
                 return toReturn;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] oDataTmp;
-                oDataTmp = (object[])pDataIn;
                 Object[] o;
-                int toReturn = com.Progreso(oDataTmp, out o, ref pStError);
+                int toReturn = com.Progreso((object[])pDataIn, out o, ref pStError);
                 pDataOut = o;
                 return toReturn;
             }
